@@ -11,7 +11,7 @@ namespace SelnoMex.NUnit
 		[Test]
 		public void SimpleTest()
 		{
-			Assert.That(true, Is.EqualTo(false), "True should be true");
+			Assert.That(true, Is.EqualTo(true), "True should be true");
 			Assert.AreEqual(true, true);
 		}
 	}
