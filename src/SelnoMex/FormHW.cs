@@ -267,7 +267,7 @@ namespace SelnoMex
                 // The image is read from the skf folder under the startup folder. A missing file
                 // makes the Bitmap constructor throw ArgumentException, which is reported below,
                 // and the picture box then keeps its designer image.
-                image1 = new System.Drawing.Bitmap(AppPath + @"\skf\Hotwirehelp.gif", true);
+                image1 = new System.Drawing.Bitmap(Path.Combine(AppPath, "skf", "Hotwirehelp.gif"), true);
                 pictureBox1.Image = image1;
                 Debug.WriteLine("Image loaded");
              }
