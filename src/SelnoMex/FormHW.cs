@@ -198,8 +198,8 @@ namespace SelnoMex
                 // Exception and is handled by the catch below.
                 hotwireVersion = CheckDBForHotWireVersion();
 
-                // checkforupdates starts out false, so with that value the prompt is skipped: the
-                // Data Logs button is revealed and polling starts at once.
+                // checkforupdates holds the database's updateflag; while it is false the prompt is
+                // skipped: the Data Logs button is revealed and polling starts at once.
                 if (checkforupdates)
                 {
                     DialogResult dr = MessageBox.Show("Do you want to check for HotWire/ESC updates?\n"
@@ -514,6 +514,7 @@ namespace SelnoMex
                     // After the loop, updatekey holds the key of the last row read, and
                     // UpdateDBToNotPromptForUpdates uses it to choose which row to change.
                     updatekey = dr2.GetInt32(0); //field 0, there is only one entry really in the DB, USB Legacy exception
+                    checkforupdates = dr2.GetBoolean(3); //updateflag of the same row that UpdateDBToNotPromptForUpdates clears
 
                     // Keys 1 and 2 feed the generation-2 target and image, and any higher key
                     // feeds generation 3. If several rows belong to one generation, the last one

@@ -167,6 +167,11 @@ namespace System.Data.OleDb
             return _reader.GetString(ordinal);
         }
 
+        public bool GetBoolean(int ordinal)
+        {
+            return _reader.GetBoolean(ordinal);
+        }
+
         public void Close()
         {
             _reader.Close();

@@ -112,6 +112,9 @@ namespace SelnoMex.Tests
             timer.Start();
             Application.Run(form);
             timer.Dispose();
+            // The process would end here; a window closed after an update has restarted its
+            // adapter timer, which must not go on into the next test.
+            ((System.Windows.Forms.Timer)typeof(FormHW).GetField("tmrLookForHotWire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Enabled = false;
             int needed = steps.Length > 0 && steps[steps.Length - 1] == ClosesItself ? steps.Length - 1 : steps.Length;
             Assert.That(done, Is.EqualTo(needed), "The program stopped before the test's steps were done");
             Assert.That(DateTime.Now, Is.LessThan(deadline), "The program did not finish in time");
@@ -176,21 +179,19 @@ namespace SelnoMex.Tests
             while (true)
             {
                 Thread.Sleep(50);
-                Form[] forms;
                 try
                 {
-                    forms = Application.OpenForms.Cast<Form>().ToArray();
+                    foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        if (!(box is MyMessageBox || box.GetType().Name == "MessageBoxForm") || !box.IsHandleCreated || !box.Visible || answered.Contains(box))
+                            continue;
+                        box.BeginInvoke((MethodInvoker)(() => Press(box)));
+                        answered.Add(box);
+                    }
                 }
-                catch (InvalidOperationException)
+                catch (Exception)
                 {
-                    continue;
-                }
-                foreach (Form box in forms)
-                {
-                    if (!(box is MyMessageBox || box.GetType().Name == "MessageBoxForm") || !box.IsHandleCreated || !box.Visible || answered.Contains(box))
-                        continue;
-                    answered.Add(box);
-                    box.BeginInvoke((MethodInvoker)(() => Press(box)));
+                    // The forms changed while they were looked at: look again.
                 }
             }
         }

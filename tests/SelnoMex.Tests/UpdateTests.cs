@@ -1,0 +1,88 @@
+using NUnit.Framework;
+using SelnoMex.Servo;
+using static SelnoMex.Tests.Ui;
+
+namespace SelnoMex.Tests
+{
+    /// <summary>
+    /// The firmware database and what rests on it: the adapter's firmware updates and the
+    /// question about updates at start.
+    /// </summary>
+    public class UpdateTests
+    {
+        static bool Adopted(FormHW f)
+        {
+            return Text(f, "label2").StartsWith("Current Firmware: ");
+        }
+
+        [TestCase("2005", "Updated to 2010")]
+        [TestCase("3005", "Updated to 3010")]
+        public void AnOlderAdapterIsUpdatedToTheDatabaseImage(string version, string updated)
+        {
+            Reset(version: version);
+            string label = null;
+            Answer = text => { if (text.StartsWith("Congratulations")) label = Text(Main, "label2"); return true; };
+            Run();
+            Assert.That(Shown("New HotWire software is available"));
+            Assert.That(label, Is.EqualTo(updated));
+        }
+
+        [Test]
+        public void AnAdapterAt2002IsLeftAlone()
+        {
+            Reset(version: "2002");
+            Run(f => Text(f, "label2") == "Current Firmware: 2002" && f.Visible);
+            Assert.That(Shown("New HotWire software"), Is.False);
+        }
+
+        [Test]
+        public void AnUpdateWhoseVersionDoesNotCheckShutsDown()
+        {
+            Reset(version: "2005");
+            Execute("UPDATE Hotwire SET usbversion = @value WHERE key = 1", 2011);
+            Run();
+            Assert.That(Shown("Shutting down."));
+            Assert.That(Shown("Congratulations"), Is.False);
+        }
+
+        [Test]
+        public void TheServoWindowUpdatesAndRollsBackTheAdapter()
+        {
+            Reset(version: "2010");
+            Run(Adopted,
+                Do(f => Click(f, "buttonUpdateHotWire")),
+                f => Open<FormServoTest>() != null,
+                Do(f =>
+                {
+                    FormServoTest servo = Open<FormServoTest>();
+                    Click(servo, "buttonUpdate");
+                    Assert.That(Text(servo, "labelUpdateInfo"), Is.EqualTo("Updated to 3010"));
+                    Click(servo, "buttonRollback");
+                    Assert.That(Text(servo, "labelUpdateInfo"), Is.EqualTo("Updated to 2010"));
+                    CloseServoForm(servo);
+                }));
+        }
+
+        [Test]
+        public void AnsweringNoClearsTheUpdateFlagAndTheQuestionIsNotAskedAgain()
+        {
+            const string question = "Do you want to check for HotWire/ESC updates?";
+            Reset(askForUpdates: true);
+            Answer = text => !text.StartsWith(question);
+            Run(Adopted);
+            Assert.That(Shown(question));
+            Assert.That(Query("SELECT updateflag FROM Hotwire WHERE key = 3"), Is.EqualTo(false));
+            Boxes.Clear();
+            Run(Adopted);
+            Assert.That(Shown(question), Is.False);
+        }
+
+        [Test]
+        public void WithoutTheDatabaseTheProgramWarnsAndGoesOnPolling()
+        {
+            Reset(database: false);
+            Run(Adopted);
+            Assert.That(Shown("This computer will NOT support updating your speed control software"));
+        }
+    }
+}
