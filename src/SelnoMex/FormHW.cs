@@ -87,10 +87,10 @@ namespace SelnoMex
         string minorversionfilename = "lanravan.esc";
         string majorversionfilename = "LanravanHotWire.zip";
         /// <summary>
-        /// Ping target for IsNetworkConnected. A failed ping makes the update check report that no
-        /// network is available.
+        /// Ping target for IsNetworkConnected, from the lanravanIpAddress setting of the program's
+        /// config. A failed ping makes the update check report that no network is available.
         /// </summary>
-        string lanravanIpAddress = "203.0.113.10";
+        string lanravanIpAddress = System.Configuration.ConfigurationManager.AppSettings["lanravanIpAddress"] ?? "203.0.113.10";
 
         //URL's for getting the latest version number, and the latest bit for the lanravan2.esc file
         string latestversionnumberURL = "http://www.escvendor.example/hotwire/latestversion.txt"; //*** PRODUCTION

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Net;
 using NUnit.Framework;
 using SelnoMex.Servo;
 using static SelnoMex.Tests.Ui;
@@ -83,6 +86,35 @@ namespace SelnoMex.Tests
             Reset(database: false);
             Run(Adopted);
             Assert.That(Shown("This computer will NOT support updating your speed control software"));
+        }
+    
+        // The site stand-in answers through http_proxy and the browser stand-in is on PATH (.ci/run).
+        [Test]
+        public void ANewerVersionOnTheSiteIsOfferedAndItsDownloadOpened()
+        {
+            Reset(askForUpdates: true);
+            string log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("BROWSER_LOG", log);
+            Run(Adopted);
+            Assert.That(Shown("A new version of software is \navailable!"));
+            Assert.That(File.ReadAllText(log), Does.Contain("http://www.escvendor.example/hotwire/downloads/latest/LanravanHotWire.zip"));
+        }
+
+        [Test]
+        public void ASiteThatDoesNotAnswerIsReported()
+        {
+            Reset(askForUpdates: true);
+            IWebProxy site = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
+            try
+            {
+                Run(Adopted);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = site;
+            }
+            Assert.That(Shown("Unable to connect to website, try again later."));
         }
     }
 }
