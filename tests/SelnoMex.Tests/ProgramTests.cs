@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using NUnit.Framework;
 using SelnoMex.Servo;
@@ -11,11 +12,6 @@ namespace SelnoMex.Tests
     /// </summary>
     public class ProgramTests
     {
-        static bool Adopted(FormHW f)
-        {
-            return Text(f, "label2").StartsWith("Current Firmware: ");
-        }
-
         [Test]
         public void MainWindowOpensWithItsButtonsAndLabels()
         {
@@ -25,6 +21,8 @@ namespace SelnoMex.Tests
                 {
                     Assert.That(f.Text, Is.EqualTo("Lanravan HotWire"));
                     Assert.That(Text(f, "label1"), Does.StartWith("Copyright"));
+                    // The help picture from skf/Hotwirehelp.gif (1 by 1) took the designer's place.
+                    Assert.That(Find<PictureBox>(f, "pictureBox1").Image.Size, Is.EqualTo(new System.Drawing.Size(1, 1)));
                     foreach (string button in new[] { "buttonUpdateHotWire", "buttonHelp", "buttonQuit" })
                         Assert.That(Find<Button>(f, button).Visible, button);
                 }));
@@ -85,6 +83,8 @@ namespace SelnoMex.Tests
                     Assert.That(f.Visible, Is.False);
                     Assert.That(opened.GetType(), Is.EqualTo(settings));
                     Assert.That(Text(opened, "labelController"), Does.EndWith(bootloader));
+                    StateManager manager = (StateManager)typeof(FormHW).GetField("_statemgr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                    Assert.That(manager.GetFormReference(bootloader.Substring(0, 4)), Is.SameAs(opened));
                     Environment.SetEnvironmentVariable("HOTWIRE_ESC", null);
                     opened.Close();
                 }),

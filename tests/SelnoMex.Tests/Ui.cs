@@ -121,6 +121,12 @@ namespace SelnoMex.Tests
             return form;
         }
 
+        /// <summary>A step: the main window has adopted an adapter and shows its firmware.</summary>
+        public static bool Adopted(FormHW f)
+        {
+            return Text(f, "label2").StartsWith("Current Firmware: ");
+        }
+
         /// <summary>The last step of a run that the program ends by itself.</summary>
         public static readonly Func<FormHW, bool> ClosesItself = f => false;
 

@@ -13,11 +13,6 @@ namespace SelnoMex.Tests
     /// </summary>
     public class UpdateTests
     {
-        static bool Adopted(FormHW f)
-        {
-            return Text(f, "label2").StartsWith("Current Firmware: ");
-        }
-
         [TestCase("2005", "Updated to 2010")]
         [TestCase("3005", "Updated to 3010")]
         public void AnOlderAdapterIsUpdatedToTheDatabaseImage(string version, string updated)
