@@ -1713,8 +1713,11 @@ namespace SelnoMex
                                 }
                                 Debug.WriteLine("Updating HotWire");
                                 // Blocks the UI thread through erase, upload and up to 40 seconds
-                                // of re-enumeration. On failure this call closes the form itself.
+                                // of re-enumeration. On failure this call closes the form itself,
+                                // and the tick ends there.
                                 UpdateHotWireToNewFirmware(hotwiregen3);
+                                if (IsDisposed)
+                                    return;
                                 this.Visible = true;
 
 

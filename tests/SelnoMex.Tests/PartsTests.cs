@@ -68,6 +68,7 @@ namespace SelnoMex.Tests
         {
             ConvertTemps convert = new ConvertTemps();
             Assert.That(convert.convertEscTemps(new ArrayList { 20.0, 50.0, 100.0 }, false), Is.EqualTo(new[] { 68, 111, 162 }).Within(0.01));
+            Assert.That(convert.getMaxValue(), Is.EqualTo(162).Within(0.01));
             Assert.That(convert.convertEscTemps(new ArrayList { 20.0, 50.0, 100.0 }, true), Is.EqualTo(new[] { 20, 43.89, 72.22 }).Within(0.01));
             Assert.That(convert.convertEscTempDatapoint(50, false), Is.EqualTo(111).Within(0.01));
             Assert.That(convert.convertEscTempDatapoint(100, true), Is.EqualTo(72.22).Within(0.01));
@@ -78,6 +79,7 @@ namespace SelnoMex.Tests
         {
             ConvertTemps convert = new ConvertTemps();
             Assert.That(convert.convertMotorTemps(new ArrayList { 20.0, 50.0, 100.0 }, false), Is.EqualTo(new[] { 68, 115.41, 182 }).Within(0.01));
+            Assert.That(convert.getMaxValue(), Is.EqualTo(182).Within(0.01));
             Assert.That(convert.convertMotorTemps(new ArrayList { 20.0, 50.0, 100.0 }, true), Is.EqualTo(new[] { 20, 46.34, 83.33 }).Within(0.01));
             Assert.That(convert.convertMotorTempDatapoint(50, false), Is.EqualTo(115.41).Within(0.01));
             Assert.That(convert.convertMotorTempDatapoint(100, true), Is.EqualTo(83.33).Within(0.01));

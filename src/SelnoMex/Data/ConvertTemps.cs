@@ -18,8 +18,8 @@ namespace SelnoMex.Data
         public double maxValue = 0;
 
         /// <summary>
-        /// Returns whatever the latest list conversions left in maxValue, in the unit those calls
-        /// recorded.
+        /// Returns the highest value the list conversions have put in their lists, in the unit
+        /// those calls recorded.
         /// </summary>
         public double getMaxValue()
         {
@@ -57,7 +57,7 @@ namespace SelnoMex.Data
                          //set the max size it will hover around 172 - 177 for the esc however
                          //yes it does hit 212 but the gap is so spaced out you will never see it and
                          //the process runs so fast that it seems to only hit 172 -177 max.
-                         if (convert < maxValue)
+                         if (convert > maxValue)
                          {
                              maxValue = convert;
                          }                    
@@ -72,11 +72,9 @@ namespace SelnoMex.Data
                          convert3 = convert2 / 2;    
                          convert3 += 100;
                          convertedTemps.Add(convert3);
-                         // In this path maxValue is compared with the uncompressed convert, not
-                         // with convert3, which is the value added to the list.
-                         if (convert < maxValue)
+                         if (convert3 > maxValue)
                          {
-                             maxValue = convert;
+                             maxValue = convert3;
                          }
                      }
                      else
@@ -84,9 +82,9 @@ namespace SelnoMex.Data
                          // Example: 100 °C gives 212 °F, which is stored as 162 °F.
                          convert3 = convert - 50;
                          convertedTemps.Add(convert3); 
-                         if (convert < maxValue)
+                         if (convert3 > maxValue)
                          {
-                             maxValue = convert;
+                             maxValue = convert3;
                          }
                      }
 
@@ -107,7 +105,7 @@ namespace SelnoMex.Data
                              //set the max size it will hover around 172 - 177 for the esc however
                              //yes it does hit 212 but the gap is so spaced out you will never see it and
                              //the process runs so fast that it seems to only hit 172 -177 max.
-                             if (value < maxValue)
+                             if (value > maxValue)
                              {
                                  maxValue = value;
                              }
@@ -124,7 +122,7 @@ namespace SelnoMex.Data
                              // For 50 °C, 122 °F compresses to 111 °F, which gives 43.9 °C.
                              convert3 = (convert3 - 32) * (.5555555555555556);
                              convertedTemps.Add(convert3);
-                             if (convert3 < maxValue)
+                             if (convert3 > maxValue)
                              {
                                  maxValue = convert3;
                              }
@@ -135,7 +133,7 @@ namespace SelnoMex.Data
                              // For 100 °C: 212 - 50 = 162 °F, then (162 - 32) × 5/9 = 72.2 °C.
                              convert3 = (convert3 - 32) * (.5555555555555556);
                              convertedTemps.Add(convert3);
-                             if (convert3 < maxValue)
+                             if (convert3 > maxValue)
                              {
                                  maxValue = convert3;
                              }
@@ -262,7 +260,7 @@ namespace SelnoMex.Data
                     if (convert <= 100)
                     {
                         convertedTemps.Add(convert);
-                        if (convert < maxValue)
+                        if (convert > maxValue)
                         {
                             maxValue = convert;
                         }
@@ -274,9 +272,7 @@ namespace SelnoMex.Data
                         convert3 = convert2 / 1.428;
                         convert3 += +100;
                         convertedTemps.Add(convert3);
-                        // Unlike the ESC Fahrenheit path, this path compares maxValue with the
-                        // compressed value.
-                        if (convert3 < maxValue)
+                        if (convert3 > maxValue)
                         {
                             maxValue = convert3;
                         }
@@ -286,7 +282,7 @@ namespace SelnoMex.Data
                         // Example: 100 °C is 212 °F, which is stored as 182 °F.
                         convert3 = convert - 30;
                         convertedTemps.Add(convert3);
-                        if (convert3 < maxValue)
+                        if (convert3 > maxValue)
                         {
                             maxValue = convert3;
                         }
@@ -307,7 +303,7 @@ namespace SelnoMex.Data
                     if (convert <= 100)
                     {
                         convertedTemps.Add(value);
-                        if (value < maxValue)
+                        if (value > maxValue)
                         {
                             maxValue = value;
                         }
@@ -320,7 +316,7 @@ namespace SelnoMex.Data
                         // For 50 °C: 115.41 °F gives (115.41 - 32) × 5/9 = 46.3 °C.
                         convert3 = (convert3 - 32) * (.5555555555555556);
                         convertedTemps.Add(convert3);
-                        if (convert3 < maxValue)
+                        if (convert3 > maxValue)
                         {
                             maxValue = convert3;
                         }
@@ -331,7 +327,7 @@ namespace SelnoMex.Data
                         // For 100 °C: 182 °F gives 83.3 °C.
                         convert3 = (convert3 - 32) * (.5555555555555556);
                         convertedTemps.Add(convert3);
-                        if (convert3 < maxValue)
+                        if (convert3 > maxValue)
                         {
                             maxValue = convert3;
                         }
