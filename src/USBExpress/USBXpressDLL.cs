@@ -1,8 +1,7 @@
 /*
  * DllImport binding of the USBXpress driver (SiUSBXp.dll) in the forms UsbDevice calls. Every
  * entry point returns the driver's status code, which UsbException.CheckForException maps. The
- * handle of the most recently opened device is kept in hUSBDevice, and the status of the last
- * device count in Status.
+ * status of the last device count is kept in Status.
  */
 using System.Runtime.InteropServices;
 using System.Text;
@@ -12,7 +11,6 @@ namespace USBExpress
     class USBXpressDLL
     {
         public static int Status;
-        public static uint hUSBDevice;
 
         [DllImport("SiUSBXp.dll")]
         public static extern int SI_GetNumDevices(ref int NumDevices);

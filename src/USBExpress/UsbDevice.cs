@@ -4,7 +4,7 @@
  * UsbDevice: it asks the driver for a device count and builds one object per index, with its
  * description and serial strings. Opening a device creates a UsbDeviceStream, whose constructor
  * calls SI_Open and attaches itself to the device. Reads, writes and flushes then go through the
- * handle stored in USBXpressDLL.hUSBDevice. Every driver status passes through
+ * handle that stream holds, and closing the stream closes it. Every driver status passes through
  * UsbException.CheckForException, which turns any non-zero code into an exception.
  */
 using System.Collections;
@@ -40,8 +40,8 @@ namespace USBExpress
         private string device_serial;
 
         /// <summary>
-        /// Index of the device in the driver's enumeration order when GetAllDevices ran; both
-        /// SI_Open and SI_Close receive it.
+        /// Index of the device in the driver's enumeration order when GetAllDevices ran; SI_Open
+        /// receives it.
         /// </summary>
         internal uint device_num;
 
@@ -92,9 +92,6 @@ namespace USBExpress
                 }
                 catch (Exception) { }
             }
-            // This call runs whether or not the device was opened, and its status is not checked
-            // here.
-            USBXpressDLL.SI_Close(device_num);
         }
         #endregion
 
@@ -111,10 +108,9 @@ namespace USBExpress
 
             int num = 0;
 
-            // The description buffer is sized to the driver's 256-character maximum, while the
-            // serial buffer uses the default StringBuilder capacity.
+            // Both buffers are sized to the driver's 256-character maximum.
             StringBuilder name = new StringBuilder(Driver.F32x_MAX_DEVICE_STRLEN);
-            StringBuilder serial = new StringBuilder();
+            StringBuilder serial = new StringBuilder(Driver.F32x_MAX_DEVICE_STRLEN);
 
             // The count call's status is stored but not passed to CheckForException. If num stays
             // 0, the loop does not run and an empty array is returned.
@@ -193,10 +189,9 @@ namespace USBExpress
 
         public void Close()
         {
-            // The stream is closed before the driver close, and a non-zero SI_Close status throws.
+            // Closing the stream closes its driver handle, and a non-zero SI_Close status throws.
             if (this.IsOpen)
                 this.stream.Close();
-            UsbException.CheckForException(USBXpressDLL.SI_Close(device_num));
         }
 
         public void Release()
@@ -275,18 +270,32 @@ namespace USBExpress
         //This constructor is internal because a UsbDeviceStream is only constructed
         //From a UsbDevice.
         private UsbDevice device;
+        private uint handle;
 
         /// <summary>
-        /// Opens the driver connection by device index and writes the resulting handle into the
-        /// shared USBXpressDLL.hUSBDevice. Every stream's reads, writes and flushes therefore use
-        /// the handle of the most recently opened device. If SI_Open fails, this throws before
+        /// Opens the driver connection by device index and keeps the resulting handle, which this
+        /// stream's reads, writes and flushes use. If SI_Open fails, this throws before
         /// device.stream is set, so the device stays closed.
         /// </summary>
         internal UsbDeviceStream(UsbDevice device)
         {
             this.device = device;
-            UsbException.CheckForException(USBXpressDLL.SI_Open((int)device.device_num, ref USBXpressDLL.hUSBDevice));
+            UsbException.CheckForException(USBXpressDLL.SI_Open((int)device.device_num, ref handle));
             device.stream = this;
+        }
+
+        /// <summary>
+        /// Detaches the stream from its device, so that the device can be opened again, and closes
+        /// the driver handle; a non-zero SI_Close status throws.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (device.stream == this)
+            {
+                device.stream = null;
+                UsbException.CheckForException(USBXpressDLL.SI_Close(handle));
+            }
+            base.Dispose(disposing);
         }
 
         public override bool CanRead
@@ -310,7 +319,7 @@ namespace USBExpress
         /// </summary>
         public override void Flush()
         {
-            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)USBXpressDLL.hUSBDevice, 1, 1));
+            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)handle, 1, 1));
         }
 
         /// <summary>
@@ -319,7 +328,7 @@ namespace USBExpress
         /// </summary>
         public void FlushRead()
         {
-            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)USBXpressDLL.hUSBDevice, 0, 1));
+            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)handle, 0, 1));
         }
 
         /// <summary>
@@ -328,7 +337,7 @@ namespace USBExpress
         /// </summary>
         public void FlushWrite()
         {
-            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)USBXpressDLL.hUSBDevice, 1, 0));
+            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)handle, 1, 0));
         }
 
         /// <summary>
@@ -346,15 +355,16 @@ namespace USBExpress
             try
             {
                 int NumBytesReturned = 0;
-                // Each call asks for at most 4096 bytes, so larger requests come back in pieces
-                // and the caller must loop. Example: a count of 10000 reads at most 4096.
-                int sizeToRead = Math.Min(count,
+                // Each call asks for at most 4096 bytes, and no more than the buffer holds past
+                // offset, so larger requests come back in pieces and the caller must loop.
+                // Example: a count of 10000 reads at most 4096.
+                int sizeToRead = Math.Min(Math.Min(count, buffer.Length - offset),
                         4096);
-                // ref buffer[0] hands the driver a reference to the array's first element. The
-                // buffer must therefore hold at least one element, or the indexing throws before
-                // the driver is called.
-                UsbException.CheckForException(USBXpressDLL.SI_Read(USBXpressDLL.hUSBDevice,
-                    ref buffer[0], sizeToRead, ref NumBytesReturned, 0));
+                // ref buffer[offset] hands the driver a reference to the element at offset. The
+                // buffer must therefore hold that element, or the indexing throws before the
+                // driver is called.
+                UsbException.CheckForException(USBXpressDLL.SI_Read(handle,
+                    ref buffer[offset], sizeToRead, ref NumBytesReturned, 0));
                 // This may be smaller than the amount asked for, so callers should use it rather
                 // than count.
                 return NumBytesReturned;
@@ -384,10 +394,10 @@ namespace USBExpress
             try
             {
                 int bytesWritten = 0;
-                // As in Read, the driver receives a reference to buffer[0], so an empty buffer
-                // throws here.
-                UsbException.CheckForException(USBXpressDLL.SI_Write(USBXpressDLL.hUSBDevice,
-                    ref buffer[0], count, ref bytesWritten, 0));
+                // As in Read, the driver receives a reference to buffer[offset], so an offset
+                // outside the buffer throws here.
+                UsbException.CheckForException(USBXpressDLL.SI_Write(handle,
+                    ref buffer[offset], count, ref bytesWritten, 0));
 
                 // A partial write counts as a failure: the bytes already sent are not retried, and
                 // the message reports how many went out.

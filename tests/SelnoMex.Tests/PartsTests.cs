@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using GraphLib;
@@ -35,6 +36,26 @@ namespace SelnoMex.Tests
             Environment.SetEnvironmentVariable("HOTWIRE_COUNT", "0");
             Assert.That(() => device.Stream.Write(new byte[3], 0, 3), Throws.TypeOf<UsbException>().With.Message.EqualTo("Invalid Device Handle"));
             Assert.That(() => unopened.Open(), Throws.TypeOf<UsbException>().With.Message.EqualTo("Device Not Found"));
+        }
+
+        [Test]
+        public void EachStreamKeepsItsOwnHandleAndOffsetsAndClosingLetsTheDeviceOpenAgain()
+        {
+            Environment.SetEnvironmentVariable("HOTWIRE_COUNT", "2");
+            UsbDevice[] devices = UsbDevice.GetAllDevices();
+            Stream first = devices[0].Stream, second = devices[1].Stream;
+            // A VERSION packet written from offset 2; its answer read in at offset 1.
+            first.Write(new byte[] { 9, 9, 1, 0, 0 }, 2, 3);
+            byte[] answer = { 0xAA, 0, 0, 0, 0, 0 };
+            Assert.That(second.Read(answer, 1, 5), Is.EqualTo(0));
+            Assert.That(first.Read(answer, 1, 5), Is.GreaterThanOrEqualTo(3));
+            Assert.That(new[] { answer[0], answer[1] }, Is.EqualTo(new byte[] { 0xAA, 1 }));
+            first.Dispose();
+            Assert.That(devices[0].IsOpen, Is.False);
+            Assert.That(() => first.Write(new byte[] { 1, 0, 0 }, 0, 3), Throws.TypeOf<UsbException>().With.Message.EqualTo("Invalid Device Handle"));
+            devices[1].Close();
+            devices[1].Stream.Write(new byte[] { 1, 0, 0 }, 0, 3);
+            devices[1].Close();
         }
 
         [Test]
