@@ -27,7 +27,7 @@ namespace GraphLib
 			// An exact power of ten above 1 returns one tenth of itself: 1000 stops at TheAnswer
 			// 1000 and returns 100, while exactly 1 returns 1.
 			if (Val1 > 1)
-				return (int)(Sign * TheAnswer / 10);
+				return (Sign * TheAnswer / 10);
 			else
 				return (Sign * TheAnswer);
 		}
