@@ -171,12 +171,20 @@ namespace SelnoMex.Tests
         }
 
         /// <summary>
+        /// Takes from the servo test window its handler that ends the whole process on closing.
+        /// </summary>
+        public static void KeepProcessOnClose(Form servo)
+        {
+            Delegate exit = Delegate.CreateDelegate(typeof(System.ComponentModel.CancelEventHandler), servo, "FormServoTest_Closing");
+            servo.Closing -= (System.ComponentModel.CancelEventHandler)exit;
+        }
+
+        /// <summary>
         /// Closes the servo test window without its handler that ends the whole process.
         /// </summary>
         public static void CloseServoForm(Form servo)
         {
-            Delegate exit = Delegate.CreateDelegate(typeof(System.ComponentModel.CancelEventHandler), servo, "FormServoTest_Closing");
-            servo.Closing -= (System.ComponentModel.CancelEventHandler)exit;
+            KeepProcessOnClose(servo);
             servo.Close();
         }
 

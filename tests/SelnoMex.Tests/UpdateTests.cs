@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Threading;
 using NUnit.Framework;
 using SelnoMex.Servo;
 using static SelnoMex.Tests.Ui;
@@ -43,8 +44,10 @@ namespace SelnoMex.Tests
             Assert.That(Shown("Congratulations"), Is.False);
         }
 
-        [Test]
-        public void TheServoWindowUpdatesAndRollsBackTheAdapter()
+        // Late: the adapter is still away at the first poll after the flash and back by the next.
+        [TestCase(false)]
+        [TestCase(true)]
+        public void TheServoWindowUpdatesAndRollsBackTheAdapter(bool late)
         {
             Reset(version: "2010");
             Run(Adopted,
@@ -53,12 +56,36 @@ namespace SelnoMex.Tests
                 Do(f =>
                 {
                     FormServoTest servo = Open<FormServoTest>();
+                    KeepProcessOnClose(servo);
+                    if (late)
+                        new Thread(() =>
+                        {
+                            while (!Shown("Performing HotWire Update"))
+                                Thread.Sleep(50);
+                            Thread.Sleep(2500);
+                            Environment.SetEnvironmentVariable("HOTWIRE_COUNT", "0");
+                            Thread.Sleep(5000);
+                            Environment.SetEnvironmentVariable("HOTWIRE_COUNT", "1");
+                        }).Start();
                     Click(servo, "buttonUpdate");
                     Assert.That(Text(servo, "labelUpdateInfo"), Is.EqualTo("Updated to 3010"));
                     Click(servo, "buttonRollback");
                     Assert.That(Text(servo, "labelUpdateInfo"), Is.EqualTo("Updated to 2010"));
                     CloseServoForm(servo);
                 }));
+        }
+
+        [Test]
+        public void RollbackWithoutAnAdapterSaysSoAndKeepsTheWindow()
+        {
+            Reset();
+            FormServoTest servo = new FormServoTest(new StateManager(null));
+            servo.Show();
+            KeepProcessOnClose(servo);
+            Click(servo, "buttonRollback");
+            Assert.That(Shown("HotWire updated, shutting down."), Is.False);
+            Assert.That(Text(servo, "textBoxDataReceived"), Is.EqualTo("Cannot Update, unable to find HotWire!"));
+            CloseServoForm(servo);
         }
 
         [Test]

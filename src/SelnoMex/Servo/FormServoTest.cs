@@ -639,6 +639,9 @@ namespace SelnoMex.Servo
                 _commDev.USBEraseFlash();
 				_commDev.USBUploadHexRecords(records);
 				_commDev.USBInstallFlash();
+				// The adapter resets after the install, so its old handle is dropped and only a
+				// device found again by the polls below is used.
+				_commDev = null;
 
 				Debug.WriteLine("Done with the update");
 
@@ -827,6 +830,11 @@ namespace SelnoMex.Servo
 
         private void buttonRollback_Click(object sender, System.EventArgs e)
         {
+            if (_commDev == null)
+            {
+                textBoxDataReceived.Text = "Cannot Update, unable to find HotWire!";
+                return;
+            }
             this.Visible = false;
             int MessageType = 7; // PressMainButtonUpdate
             string msgText = MyMessageBox.ShowBox(MessageType, "Preparing to update HotWire", 255, 0, 0);
