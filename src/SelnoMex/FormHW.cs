@@ -349,7 +349,7 @@ namespace SelnoMex
                         c.Top = (int)((Convert.ToInt32(s[2])) * h);
                         // The font is rebuilt in the form's own font family, which replaces any
                         // family the control had, and its size is the saved value times h.
-                        c.Font = new Font(this.Font.FontFamily, (float)((Convert.ToInt32(s[5])) * h));
+                        c.Font = new Font(this.Font.FontFamily, (float)((Convert.ToDouble(s[5])) * h));
                     }
 
                     if (this.hasTabs)
@@ -370,7 +370,7 @@ namespace SelnoMex
                                         c3.Height = (int)((Convert.ToInt32(s[4])) * h);
                                         c3.Left = (int)((Convert.ToInt32(s[1])) * w);
                                         c3.Top = (int)((Convert.ToInt32(s[2])) * h);
-                                        c3.Font = new Font(this.Font.FontFamily, (float)((Convert.ToInt32(s[5])) * h));
+                                        c3.Font = new Font(this.Font.FontFamily, (float)((Convert.ToDouble(s[5])) * h));
                                     }
                                 }
                             }
