@@ -439,10 +439,11 @@ namespace SelnoMex
             // Get DB Path
             string connStr = GetDBConnectionString();
 
+            OleDbConnection objConn = null;
             try
             {
                 //Get USB Firmware level
-                OleDbConnection objConn = new OleDbConnection(connStr);
+                objConn = new OleDbConnection(connStr);
                 String AppTable = "SELECT app_major_version, app_newversion_url, app_download_url, minor_version FROM Application";
                 // Because the rows come in ascending minor_version, later qualifying rows
                 // overwrite retval and the URLs, so the last one wins. Example: with a current
@@ -566,6 +567,13 @@ namespace SelnoMex
                 throw new Exception();
 
             }// End Catch Exception
+            finally
+            {
+                // Reached with the connection still set only when a step above threw; closing it
+                // also closes its readers.
+                if (objConn != null)
+                    objConn.Close();
+            }
 
             return retval;
 
@@ -608,10 +616,14 @@ namespace SelnoMex
             command.Connection = conn;
 
             //Execute
-            result = command.ExecuteNonQuery();
-
-
-            conn.Close();
+            try
+            {
+                result = command.ExecuteNonQuery();
+            }
+            finally
+            {
+                conn.Close();
+            }
 
             command = null;
             conn = null;

@@ -7,6 +7,7 @@
  * OleDbException. The one piece of Jet dialect translated is its boolean words: yes and no, as
  * whole words outside quoted strings, become 1 and 0.
  */
+using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -25,6 +26,7 @@ namespace System.Data.OleDb
     {
         private readonly string _path;
         internal SqliteConnection Sqlite;
+        internal readonly List<OleDbDataReader> Readers = new List<OleDbDataReader>();
 
         public OleDbConnection(string connectionString)
         {
@@ -60,6 +62,10 @@ namespace System.Data.OleDb
 
         public void Close()
         {
+            // As with OLE DB, closing the connection closes the readers still open on it.
+            foreach (OleDbDataReader reader in Readers)
+                reader.Close();
+            Readers.Clear();
             if (Sqlite != null)
                 Sqlite.Close();
             Sqlite = null;
@@ -93,7 +99,9 @@ namespace System.Data.OleDb
             SqliteCommand command = Prepare();
             try
             {
-                return new OleDbDataReader(command, command.ExecuteReader(behavior));
+                OleDbDataReader reader = new OleDbDataReader(command, command.ExecuteReader(behavior));
+                Connection.Readers.Add(reader);
+                return reader;
             }
             catch (SqliteException e)
             {

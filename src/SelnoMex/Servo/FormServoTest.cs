@@ -465,9 +465,10 @@ namespace SelnoMex.Servo
 			int maxDbMinorVersion = hotwireVersion;
 
 			string connectStr = GetDBConnectionString();
+			OleDbConnection con = null;
 			try
 			{
-				OleDbConnection con = new OleDbConnection(connectStr);
+				con = new OleDbConnection(connectStr);
 				string sqlString = "SELECT app_major_version, app_newversion_url, app_download_url, minor_version FROM Application";
 				// Ascending order means the last qualifying row wins. Example: with hotwireVersion
 				// 0 and minor versions 2, 5 and 7, maxDbMinorVersion ends at 7.
@@ -555,6 +556,13 @@ namespace SelnoMex.Servo
 				// which FormServoTest_Load catches; other exceptions, such as a failed column
 				// cast, pass through unchanged.
 				throw new Exception();
+			}
+			finally
+			{
+				// Reached with the connection still set only when a step above threw; closing it
+				// also closes its readers.
+				if (con != null)
+					con.Close();
 			}
 
 			return maxDbMinorVersion;
