@@ -35,8 +35,8 @@ namespace SelnoMex
             this.tmrLookForHotWire = new System.Windows.Forms.Timer(this.components);
             this.buttonHelp = new System.Windows.Forms.Button();
             this.label1 = new System.Windows.Forms.Label();
-            this.buttonLookForUpdates = new System.Windows.Forms.Button();
-            this.buttonUpdateHotWire = new System.Windows.Forms.Button();
+            this.buttonDataLogs = new System.Windows.Forms.Button();
+            this.buttonServoGUI = new System.Windows.Forms.Button();
             this.label2 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
@@ -89,28 +89,28 @@ namespace SelnoMex
             this.label1.TabIndex = 3;
             this.label1.Text = "Copyright\r\nLanravan, Inc.\r\n2009-17";
             // 
-            // buttonLookForUpdates
+            // buttonDataLogs
             // 
-            this.buttonLookForUpdates.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.buttonLookForUpdates.Location = new System.Drawing.Point(105, 114);
-            this.buttonLookForUpdates.Name = "buttonLookForUpdates";
-            this.buttonLookForUpdates.Size = new System.Drawing.Size(75, 25);
-            this.buttonLookForUpdates.TabIndex = 1;
-            this.buttonLookForUpdates.Text = "Data Logs";
-            this.buttonLookForUpdates.UseVisualStyleBackColor = true;
-            this.buttonLookForUpdates.Visible = false;
-            this.buttonLookForUpdates.Click += new System.EventHandler(this.buttonLookForUpdates_Click);
+            this.buttonDataLogs.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.buttonDataLogs.Location = new System.Drawing.Point(105, 114);
+            this.buttonDataLogs.Name = "buttonDataLogs";
+            this.buttonDataLogs.Size = new System.Drawing.Size(75, 25);
+            this.buttonDataLogs.TabIndex = 1;
+            this.buttonDataLogs.Text = "Data Logs";
+            this.buttonDataLogs.UseVisualStyleBackColor = true;
+            this.buttonDataLogs.Visible = false;
+            this.buttonDataLogs.Click += new System.EventHandler(this.buttonDataLogs_Click);
             // 
-            // buttonUpdateHotWire
+            // buttonServoGUI
             // 
-            this.buttonUpdateHotWire.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.buttonUpdateHotWire.Location = new System.Drawing.Point(24, 114);
-            this.buttonUpdateHotWire.Name = "buttonUpdateHotWire";
-            this.buttonUpdateHotWire.Size = new System.Drawing.Size(75, 25);
-            this.buttonUpdateHotWire.TabIndex = 4;
-            this.buttonUpdateHotWire.Text = "Servo GUI";
-            this.buttonUpdateHotWire.UseVisualStyleBackColor = true;
-            this.buttonUpdateHotWire.Click += new System.EventHandler(this.buttonSendByteToServo_Click);
+            this.buttonServoGUI.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.buttonServoGUI.Location = new System.Drawing.Point(24, 114);
+            this.buttonServoGUI.Name = "buttonServoGUI";
+            this.buttonServoGUI.Size = new System.Drawing.Size(75, 25);
+            this.buttonServoGUI.TabIndex = 4;
+            this.buttonServoGUI.Text = "Servo GUI";
+            this.buttonServoGUI.UseVisualStyleBackColor = true;
+            this.buttonServoGUI.Click += new System.EventHandler(this.buttonServoGUI_Click);
             // 
             // label2
             // 
@@ -144,8 +144,8 @@ namespace SelnoMex
             this.ClientSize = new System.Drawing.Size(352, 268);
             this.Controls.Add(this.label3);
             this.Controls.Add(this.label2);
-            this.Controls.Add(this.buttonUpdateHotWire);
-            this.Controls.Add(this.buttonLookForUpdates);
+            this.Controls.Add(this.buttonServoGUI);
+            this.Controls.Add(this.buttonDataLogs);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.buttonHelp);
             this.Controls.Add(this.pictureBox1);
@@ -169,8 +169,8 @@ namespace SelnoMex
         private System.Windows.Forms.Timer tmrLookForHotWire;
         private System.Windows.Forms.Button buttonHelp;
         private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Button buttonLookForUpdates;
-        private System.Windows.Forms.Button buttonUpdateHotWire;
+        private System.Windows.Forms.Button buttonDataLogs;
+        private System.Windows.Forms.Button buttonServoGUI;
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Label label3;
     }

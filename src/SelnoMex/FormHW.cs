@@ -39,7 +39,7 @@ namespace SelnoMex
         /// Result of the most recent CommDevice.GetDevices call. It is overwritten both by the
         /// timer's search and by the re-enumeration loop after a firmware update.
         /// </summary>
-        private CommDevice[] d;
+        private CommDevice[] devices;
         /// <summary>
         /// Built around _commDevice as soon as exactly one device is found, then handed to every
         /// child form. It is set back to null whenever the device is dropped, so a null value here
@@ -49,10 +49,9 @@ namespace SelnoMex
         /// <summary>
         /// Bootloader version string of the connected controller, filled by
         /// HotWireIsConnectedCheckWhichESCConnected and cleared when the device goes invalid or
-        /// polling restarts. The timer tick declares a local int with the same name, which hides
-        /// this field inside that method.
+        /// polling restarts.
         /// </summary>
-        string deviceVersion;
+        string bootloaderVersion;
 
         //Web Site,don't forget the http://
         private string CURRENT_WEB_URL = "http://www.escvendor.example/hotwire.html";
@@ -209,7 +208,7 @@ namespace SelnoMex
                                                         + "and pressing the UPDATES button.", "Check For Updates", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (dr == DialogResult.No)
                     {
-                        buttonLookForUpdates.Visible = true;
+                        buttonDataLogs.Visible = true;
                         // Clears updateflag for the Hotwire row keyed by updatekey. An exception
                         // thrown here also ends up in the catch below, which shows the
                         // unsupported-computer message.
@@ -226,7 +225,7 @@ namespace SelnoMex
                 }
                 else
                 {
-                    buttonLookForUpdates.Visible = true;
+                    buttonDataLogs.Visible = true;
                     tmrLookForHotWire.Enabled = true;
                 }//End if else
             }
@@ -859,9 +858,9 @@ namespace SelnoMex
         {
             LoadGUISkins();
             this.Visible = true;
-            buttonLookForUpdates.Visible = true;
+            buttonDataLogs.Visible = true;
             Debug.WriteLine("Timer Re-enabled");
-            deviceVersion = null;
+            bootloaderVersion = null;
             tmrLookForHotWire.Enabled = true;
 
         }//End TurnOnTimerToLookForESC
@@ -998,9 +997,9 @@ namespace SelnoMex
                     System.Threading.Thread.Sleep(5000);
                     try
                     {
-                        d = CommDevice.GetDevices();
+                        devices = CommDevice.GetDevices();
 
-                        foreach (CommDevice c in d)
+                        foreach (CommDevice c in devices)
                         {
                             // Devices are matched by name. Every device that does not match is
                             // closed, and if more than one matches, the last one in the list is
@@ -1123,13 +1122,13 @@ namespace SelnoMex
             try
             {
                 tmrLookForHotWire.Enabled = false;
-                deviceVersion = _commDevice.GetBootloaderVersion();
+                bootloaderVersion = _commDevice.GetBootloaderVersion();
 
 
                 Debug.Write("Found the ESC ");
-                Debug.WriteLine(deviceVersion);
+                Debug.WriteLine(bootloaderVersion);
 
-                String BootLoaderIdNumber = deviceVersion.ToString();
+                String BootLoaderIdNumber = bootloaderVersion.ToString();
 
                 String idString = BootLoaderIdNumber;
 
@@ -1347,12 +1346,11 @@ namespace SelnoMex
                                 string latestMajorVersionNumberOnWebsite = GetMajorVersionNumberFromWebsite(latestmajorversionumberURL);
                                 Debug.WriteLine(latestMajorVersionNumberOnWebsite, "Major version from Web is");
                                 // A website major version above hotwiremajorVersion opens the
-                                // download address through ThreadTask0, which runs here on the UI
-                                // thread.
+                                // download address through OpenMajorUpdateDownload, on the UI thread.
                                 if (System.Convert.ToInt16(latestMajorVersionNumberOnWebsite) > hotwiremajorVersion)
                                 {
 
-                                    ThreadTask0();
+                                    OpenMajorUpdateDownload();
 
                                 }//End If Major version update available
 
@@ -1515,11 +1513,11 @@ namespace SelnoMex
         }//End btnHelp_Click
 
         /// <summary>
-        /// Despite its name this runs on the caller's thread. It opens the zip download address
-        /// with the shell's default handler and shows the message of a Win32Exception only when its
+        /// Runs on the caller's thread. It opens the zip download address with the shell's
+        /// default handler and shows the message of a Win32Exception only when its
         /// ErrorCode equals the constant tested; other Win32Exceptions are dropped.
         /// </summary>
-        private void ThreadTask0() //Open Webbie Page if Major Update available
+        private void OpenMajorUpdateDownload() //Open Webbie Page if Major Update available
         {
             string sURL;
             sURL = @"http://www.escvendor.example/hotwire/downloads/latest/LanravanHotWire.zip";
@@ -1538,7 +1536,7 @@ namespace SelnoMex
                 MessageBox.Show(other.Message);
             }
 
-        }//End ThreadTask0
+        }//End OpenMajorUpdateDownload
 
         /// <summary>
         /// Body of trd1. The thread ends only when this box closes, and
@@ -1660,18 +1658,18 @@ namespace SelnoMex
             {
                 try
                 {
-                    d = CommDevice.GetDevices(); //LibUsb
+                    devices = CommDevice.GetDevices(); //LibUsb
 
-                    Debug.WriteLine(d.Length);
+                    Debug.WriteLine(devices.Length);
 
                     // Zero devices and more than one device both end with a message and Close.
                     // Only a single device continues.
-                    if (d.Length == 1) //Make sure there's only one device!  Throw exception error later if no HW found, and die if more than one HW found.
+                    if (devices.Length == 1) //Make sure there's only one device!  Throw exception error later if no HW found, and die if more than one HW found.
                     {
 
                         bool hotwiregen3 = false;
                         //We found a device
-                        _commDevice = d[0];
+                        _commDevice = devices[0];
 
                         _statemgr = new StateManager(_commDevice); //The comm device is in the state manager now
 
@@ -1761,7 +1759,7 @@ namespace SelnoMex
                         }
 
                     }
-                    else if (d.Length == 0)
+                    else if (devices.Length == 0)
                     {
                         tmrLookForHotWire.Enabled = false;
 
@@ -1805,7 +1803,7 @@ namespace SelnoMex
                 if (!_commDevice.IsValid())
                 {
                     _commDevice = null;
-                    deviceVersion = null;
+                    bootloaderVersion = null;
                     _statemgr = null;
                 }//End if Com Device No Longer Valid
 
@@ -1842,7 +1840,7 @@ namespace SelnoMex
         /// registered, and FormGraphMain opens on the shared state manager. Without one, this form
         /// closes instead.
         /// </summary>
-        private void buttonLookForUpdates_Click(object sender, EventArgs e)
+        private void buttonDataLogs_Click(object sender, EventArgs e)
         {
             //Turn off timer
             tmrLookForHotWire.Enabled = false;
@@ -1861,13 +1859,13 @@ namespace SelnoMex
             {
                 Close();
             }//End if else
-        }//End buttonLookForUpdates_Click
+        }//End buttonDataLogs_Click
 
          /// <summary>
          /// Handler for the Servo GUI button. It expects the timer to have found an adapter
          /// already, because _statemgr is used without a null check.
          /// </summary>
-         private void buttonSendByteToServo_Click(object sender, EventArgs e)
+         private void buttonServoGUI_Click(object sender, EventArgs e)
         {
             //Turn off stuff
             tmrLookForHotWire.Enabled = false;
@@ -1880,7 +1878,7 @@ namespace SelnoMex
 
             Debug.WriteLine("Showing Servo Test Form");
 
-        }//End buttonSendByteToServo_Click
+        }//End buttonServoGUI_Click
         #endregion
 
     }

@@ -16,14 +16,14 @@ namespace SelnoMex.Tests
         public void MainWindowOpensWithItsButtonsAndLabels()
         {
             Reset();
-            Run(f => f.Visible && Find<Button>(f, "buttonLookForUpdates").Visible,
+            Run(f => f.Visible && Find<Button>(f, "buttonDataLogs").Visible,
                 Do(f =>
                 {
                     Assert.That(f.Text, Is.EqualTo("Lanravan HotWire"));
                     Assert.That(Text(f, "label1"), Does.StartWith("Copyright"));
                     // The help picture from skf/Hotwirehelp.gif (1 by 1) took the designer's place.
                     Assert.That(Find<PictureBox>(f, "pictureBox1").Image.Size, Is.EqualTo(new System.Drawing.Size(1, 1)));
-                    foreach (string button in new[] { "buttonUpdateHotWire", "buttonHelp", "buttonQuit" })
+                    foreach (string button in new[] { "buttonServoGUI", "buttonHelp", "buttonQuit" })
                         Assert.That(Find<Button>(f, button).Visible, button);
                 }));
         }
@@ -111,7 +111,7 @@ namespace SelnoMex.Tests
         {
             Reset();
             Run(Adopted,
-                Do(f => Click(f, "buttonLookForUpdates")),
+                Do(f => Click(f, "buttonDataLogs")),
                 f => Open<FormGraphMain>() != null,
                 Do(f =>
                 {
@@ -127,7 +127,7 @@ namespace SelnoMex.Tests
         {
             Reset();
             Run(Adopted,
-                Do(f => Click(f, "buttonUpdateHotWire")),
+                Do(f => Click(f, "buttonServoGUI")),
                 f => Open<FormServoTest>() != null,
                 Do(f =>
                 {
@@ -149,7 +149,7 @@ namespace SelnoMex.Tests
         public void AGeneration3AdapterEndsTheProgramFromTheServoWindow()
         {
             Reset(version: "3010");
-            Run(Adopted, Do(f => Click(f, "buttonUpdateHotWire")), ClosesItself);
+            Run(Adopted, Do(f => Click(f, "buttonServoGUI")), ClosesItself);
             Assert.That(Shown("Gen3 HotWire is incompatible!"));
             CloseServoForm(Open<FormServoTest>());
         }

@@ -51,7 +51,7 @@ namespace SelnoMex.Tests
         {
             Reset(version: "2010");
             Run(Adopted,
-                Do(f => Click(f, "buttonUpdateHotWire")),
+                Do(f => Click(f, "buttonServoGUI")),
                 f => Open<FormServoTest>() != null,
                 Do(f =>
                 {

@@ -41,7 +41,7 @@ namespace SelnoMex.Servo
 		/// </summary>
 		private bool hotWireConnected = false;
 		public CommDevice _commDev;
-		private CommDevice []d;
+		private CommDevice []devices;
 		public StateManager _stateMgr;
 		private FormHW frmhw;
 		/// <summary>
@@ -370,13 +370,13 @@ namespace SelnoMex.Servo
 			{
 				try
 				{
-					d = CommDevice.GetDevices();
-					Debug.WriteLine(d.Length);
-					if (d.Length==1)
+					devices = CommDevice.GetDevices();
+					Debug.WriteLine(devices.Length);
+					if (devices.Length==1)
 					{
 						hotWireConnected = true;
 						labelConnect.Text = "Connected!";
-						_commDev=d[0];
+						_commDev=devices[0];
 						// A new StateManager replaces the one passed to the constructor, so form
 						// references registered on the old one are not carried over.
 						_stateMgr = new StateManager(_commDev);
@@ -400,7 +400,7 @@ namespace SelnoMex.Servo
 						}
 
 					}
-					else if (d.Length == 0)
+					else if (devices.Length == 0)
 					{
 						hotWireConnected = false;
 						Debug.WriteLine("HotWire not found");
