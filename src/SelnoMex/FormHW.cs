@@ -340,7 +340,7 @@ namespace SelnoMex
                     s = c.Tag.ToString().Split('/');
                     // Scaling is applied only when the first Tag field equals the control's Name,
                     // so a control whose Tag was written by other code is left as it is.
-                    if (c.Name == s[0].ToString())
+                    if (c.Name == s[0])
                     {
                         c.Width = (int)((Convert.ToInt32(s[3])) * w);
                         c.Height = (int)((Convert.ToInt32(s[4])) * h);
@@ -363,7 +363,7 @@ namespace SelnoMex
                                 foreach (Control c3 in c2.Controls)
                                 {
                                     s = c3.Tag.ToString().Split('/');
-                                    if (c3.Name == s[0].ToString())
+                                    if (c3.Name == s[0])
                                     {
                                         c3.Width = (int)((Convert.ToInt32(s[3])) * w);
                                         c3.Height = (int)((Convert.ToInt32(s[4])) * h);
@@ -781,7 +781,7 @@ namespace SelnoMex
             catch
             {
                 Debug.WriteLine("Version Data not found");
-                retval = 1.ToString();
+                retval = "1";
 
             }//End Catch
 
@@ -815,7 +815,7 @@ namespace SelnoMex
             catch
             {
                 Debug.WriteLine("Version Data not found");
-                retval = 1.ToString();
+                retval = "1";
 
             }//End Catch
 
@@ -1128,13 +1128,9 @@ namespace SelnoMex
                 Debug.Write("Found the ESC ");
                 Debug.WriteLine(bootloaderVersion);
 
-                String BootLoaderIdNumber = bootloaderVersion.ToString();
-
-                String idString = BootLoaderIdNumber;
-
                 // The bootloader string must be at least seven characters long. Any characters
                 // after the seventh are kept, so a longer string cannot match any case.
-                String myId = idString.Remove(4, 3);
+                String myId = bootloaderVersion.Remove(4, 3);
 
                 Debug.WriteLine(myId);
 
@@ -1686,17 +1682,14 @@ namespace SelnoMex
                         var watch = System.Diagnostics.Stopwatch.StartNew();
                         deviceVersion = _commDevice.USBGetVersion();
                         watch.Stop();
-                        var tikcs = watch.ElapsedTicks;
-                        Debug.Write("Time to Write/Read is " + tikcs);
+                        var ticks = watch.ElapsedTicks;
+                        Debug.Write("Time to Write/Read is " + ticks);
 
                         label2.Text = "Current Firmware: " + deviceVersion;
 
-                        String idString = deviceVersion.ToString();
-
-                        String myId = idString;
                         // The generation is chosen from the decimal text of the version. Example:
                         // 3005 starts with "3" and is generation 3, while 2008 is generation 2.
-                        if (myId.StartsWith("3"))
+                        if (deviceVersion.ToString().StartsWith("3"))
                             hotwiregen3 = true;
                         else
                             hotwiregen3 = false;
