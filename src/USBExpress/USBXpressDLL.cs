@@ -31,7 +31,7 @@ namespace USBExpress
         public static extern int SI_Write(uint Handle, ref byte Buffer, int NumBytesToWrite, ref int NumBytesWritten, int Overlapped);
 
         [DllImport("SiUSBXp.dll")]
-        public static extern int SI_FlushBuffers(int Handle, byte FlushTransmit, byte FlushReceive);
+        public static extern int SI_FlushBuffers(uint Handle, byte FlushTransmit, byte FlushReceive);
 
         [DllImport("SiUSBXp.dll")]
         public static extern int SI_SetTimeouts(int ReadTimeout, int WriteTimeout);

@@ -129,10 +129,7 @@ namespace USBExpress
                     Debug.WriteLine("At Least One Device Found, " + name);
                     UsbException.CheckForException(USBXpressDLL.SI_GetProductString(i, serial, 0));
                     Debug.WriteLine("Serial Number " + serial);
-                    string nameString = name.ToString();
-                    string serialString = serial.ToString();
-                    uint ii = (uint)i;
-                    devices.Add(new UsbDevice(ii, nameString, serialString));
+                    devices.Add(new UsbDevice((uint)i, name.ToString(), serial.ToString()));
                 }
                 // ToArray with the element type builds a typed UsbDevice[] from the untyped list.
                 return (UsbDevice[])devices.ToArray(typeof(UsbDevice));
@@ -319,7 +316,7 @@ namespace USBExpress
         /// </summary>
         public override void Flush()
         {
-            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)handle, 1, 1));
+            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers(handle, 1, 1));
         }
 
         /// <summary>
@@ -328,7 +325,7 @@ namespace USBExpress
         /// </summary>
         public void FlushRead()
         {
-            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)handle, 0, 1));
+            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers(handle, 0, 1));
         }
 
         /// <summary>
@@ -337,7 +334,7 @@ namespace USBExpress
         /// </summary>
         public void FlushWrite()
         {
-            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers((int)handle, 1, 0));
+            UsbException.CheckForException(USBXpressDLL.SI_FlushBuffers(handle, 1, 0));
         }
 
         /// <summary>

@@ -293,10 +293,10 @@ int SI_Write(uint32_t handle, uint8_t *buf, int toWrite, int *written, int overl
     return OK;
 }
 
-int SI_FlushBuffers(int handle, uint8_t flushTransmit, uint8_t flushReceive)
+int SI_FlushBuffers(uint32_t handle, uint8_t flushTransmit, uint8_t flushReceive)
 {
     sync_env();
-    Handle *e = find((uint32_t)handle, 1);
+    Handle *e = find(handle, 1);
     if (!e)
         return BAD_HANDLE;
     if (flushTransmit)
