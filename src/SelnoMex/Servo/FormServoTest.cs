@@ -134,12 +134,12 @@ namespace SelnoMex.Servo
 
 				if (_commDev != null)
 				{
-					int hotWireVersion = _commDev.USBGetVersion();
+					int deviceVersion = _commDev.USBGetVersion();
 					Debug.Write("HotWire Version is ");
-					Debug.WriteLine(hotWireVersion);
-					labelUpdateInfo.Text = "Current Firmware: " + hotWireVersion;
+					Debug.WriteLine(deviceVersion);
+					labelUpdateInfo.Text = "Current Firmware: " + deviceVersion;
 
-					string hwVersionNumber = hotWireVersion.ToString();
+					string hwVersionNumber = deviceVersion.ToString();
 					// Example: version 312 becomes "312" and counts as Gen3, while 25 does not.
 					// Closing the FormHW reference, which Program runs as the main form, ends the
 					// application's message loop.
@@ -384,12 +384,12 @@ namespace SelnoMex.Servo
 						// so the output shows the name followed by this message.
 						Debug.WriteLine(" is my device name",_commDev.GetName());
 
-						int hotWireVersion = _commDev.USBGetVersion();
+						int deviceVersion = _commDev.USBGetVersion();
 						Debug.Write("HotWire Version is ");
-						Debug.WriteLine(hotWireVersion);
-						labelUpdateInfo.Text = "Current Firmware: " + hotWireVersion;
+						Debug.WriteLine(deviceVersion);
+						labelUpdateInfo.Text = "Current Firmware: " + deviceVersion;
 
-						string hwVersionNumber = hotWireVersion.ToString();
+						string hwVersionNumber = deviceVersion.ToString();
 						if (hwVersionNumber.StartsWith("3"))
 						{
 							isGen3 = true;
@@ -428,12 +428,12 @@ namespace SelnoMex.Servo
 				try
 				{
 					Debug.WriteLine(" is my device name",_commDev.GetName());
-					int hotWireVersion = _commDev.USBGetVersion();
+					int deviceVersion = _commDev.USBGetVersion();
 					Debug.Write("HotWire Version is ");
-					Debug.WriteLine(hotWireVersion);
-					labelUpdateInfo.Text = "Current Firmware: " + hotWireVersion;
+					Debug.WriteLine(deviceVersion);
+					labelUpdateInfo.Text = "Current Firmware: " + deviceVersion;
 
-					string hwVersionNumber = hotWireVersion.ToString();									
+					string hwVersionNumber = deviceVersion.ToString();									
 					if (hwVersionNumber.StartsWith("3"))
 					{
 						isGen3 = true;
