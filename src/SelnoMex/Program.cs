@@ -44,8 +44,7 @@ namespace SelnoMex
             skinOb.LoadSkinFromFile(filename);
             // Application.Run blocks until FormHW closes, so the skin teardown below runs only
             // after the main window is gone.
-            FormHW temp = new FormHW();
-            Application.Run(temp);
+            Application.Run(new FormHW());
 
             // destroy skin from pool.
             skinOb.DeInitDecoration();
